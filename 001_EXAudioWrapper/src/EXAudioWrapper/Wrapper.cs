@@ -1,4 +1,5 @@
 using System.Runtime.InteropServices;
+using System.Text;
 
 namespace EXAudioManagerWrapper
 {
@@ -70,6 +71,16 @@ namespace EXAudioManagerWrapper
         [DllImport("EXAudioManager.dll", EntryPoint = "EXAudioWaveOutSetVolume", CallingConvention = CallingConvention.StdCall)]
         extern static unsafe void EXAudioWaveOutSetVolume(uint handle, int volume);
 
+        public static unsafe uint OpenMp3(string filename, uint timeout)
+        {
+            byte[] name = Encoding.Default.GetBytes(filename + "\0");
+            fixed (byte* p = name)
+            {
+                uint handle = EXAudioOpenMp3(p, timeout);
+                return handle;
+            }
+        }
+
         public static unsafe void CloseMp3(uint handle)
         {
             EXAudioCloseMp3(handle);
@@ -109,6 +120,24 @@ namespace EXAudioManagerWrapper
         {
             uint length = EXAudioGet1KHzMp3DecodeLength(handle);
             return length;
+        }
+
+        public static unsafe int DecodeMp3(uint handle, byte[] buffer)
+        {
+            fixed (byte* p = buffer)
+            {
+                int length = EXAudioDecodeMp3(handle, p, (uint)buffer.Length);
+                return length;
+            }
+        }
+
+        public static unsafe int Decode1KHzMp3(uint handle, byte[] buffer)
+        {
+            fixed (byte* p = buffer)
+            {
+                int length = EXAudioDecode1KHzMp3(handle, p, (uint)buffer.Length);
+                return length;
+            }
         }
 
         public static unsafe void WaveOutOpen(uint handle)
