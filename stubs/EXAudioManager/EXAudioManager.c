@@ -35,6 +35,7 @@ unsigned EXAudioOpenMp3( const char *filename, unsigned timeout )
     for( slot = 0; slot < HANDLES && mp3s[slot]; slot++ );
     mpg123_init();
     if( slot == HANDLES || !( mh = mpg123_new( NULL, NULL ) ) ) return 0;
+    mpg123_param( mh, MPG123_ADD_FLAGS, MPG123_QUIET, 0 );
     if( mpg123_open( mh, filename ) == MPG123_OK && mpg123_getformat( mh, &rate, &m.channels, &encoding ) == MPG123_OK ) {
         mpg123_format_none( mh );
         mpg123_format( mh, rate, m.channels, MPG123_ENC_SIGNED_16 );
