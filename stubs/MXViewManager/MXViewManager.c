@@ -8,8 +8,8 @@
 #define KEYS 4096
 #define MERGES 64
 
-static int viewer, player;
-static struct { int mode, top, end, frame; } plays[SCORES];
+static int viewer, player, screen, picture[SCORES][3], message;
+static struct { int mode, top, end, frame, blend, parts_off[2]; } plays[SCORES];
 static struct { int score, track, frame, channel; float value; } keys[KEYS];
 static int key_count;
 static const void *merged[MERGES][2];
@@ -117,11 +117,11 @@ void MXViewSetPlayControlModeNormal( int id ) { play( id, NORMAL, 0, 0, 0 ); }
 void MXViewSetPlayControlModeLoop( int id, int top, int end ) { play( id, LOOP, top, end, 1 ); }
 void MXViewSetPlayControlModeOnce( int id, int top, int end ) { play( id, ONCE, top, end, 1 ); }
 void MXViewSetPlayControlModeSkip( int id, int top, int end ) { play( id, SKIP, top, end, 0 ); }
-void MXViewSetPlayControlChangePartsOff( int id, int parts, int is_body ) {}
-void MXViewSetPlayControlMotionBlend( int id ) {}
-void MXViewSetScreenMode( int screen_mode ) {}
-void MXViewSetPictureControl( int index, int picture_id, int alpha, int is_visible ) {}
-void MXViewWindowProc( void *hwnd, int message, void *wparam, void *lparam ) {}
+void MXViewSetPlayControlChangePartsOff( int id, int parts, int is_body ) { plays[(unsigned)id % SCORES].parts_off[is_body != 0] = parts; }
+void MXViewSetPlayControlMotionBlend( int id ) { plays[(unsigned)id % SCORES].blend = 1; }
+void MXViewSetScreenMode( int screen_mode ) { screen = screen_mode; }
+void MXViewSetPictureControl( int index, int picture_id, int alpha, int is_visible ) { int *p = picture[(unsigned)index % SCORES]; p[0] = picture_id; p[1] = alpha; p[2] = is_visible; }
+void MXViewWindowProc( void *hwnd, int msg, void *wparam, void *lparam ) { message = msg; }
 
 void MXViewDraw( int is_loaded ) { if( is_loaded ) advance(); }
 void MXViewDrawHwnd( int is_loaded, void *hwnd, int sx, int sy, int dx, int dy, int w, int h ) { MXViewDraw( is_loaded ); }
