@@ -76,8 +76,7 @@ namespace EXAudioManagerWrapper
             byte[] name = Encoding.Default.GetBytes(filename + "\0");
             fixed (byte* p = name)
             {
-                uint handle = EXAudioOpenMp3(p, timeout);
-                return handle;
+                return EXAudioOpenMp3(p, timeout);
             }
         }
 
@@ -88,46 +87,39 @@ namespace EXAudioManagerWrapper
 
         public static unsafe int GetMp3Channels(uint handle)
         {
-            int channels = EXAudioGetMp3Channels(handle);
-            return channels;
+            return EXAudioGetMp3Channels(handle);
         }
 
         public static unsafe int GetMp3SamplingRate(uint handle)
         {
-            int rate = EXAudioGetMp3SamplingRate(handle);
-            return rate;
+            return EXAudioGetMp3SamplingRate(handle);
         }
 
         public static unsafe int GetMp3BitRate(uint handle)
         {
-            int rate = EXAudioGetMp3BitRate(handle);
-            return rate;
+            return EXAudioGetMp3BitRate(handle);
         }
 
         public static unsafe int GetMp3PlayTime(uint handle)
         {
-            int playTime = EXAudioGetMp3PlayTime(handle);
-            return playTime;
+            return EXAudioGetMp3PlayTime(handle);
         }
 
         public static unsafe uint GetMp3DecodeLength(uint handle)
         {
-            uint length = EXAudioGetMp3DecodeLength(handle);
-            return length;
+            return EXAudioGetMp3DecodeLength(handle);
         }
 
         public static unsafe uint Get1KHzMp3DecodeLength(uint handle)
         {
-            uint length = EXAudioGet1KHzMp3DecodeLength(handle);
-            return length;
+            return EXAudioGet1KHzMp3DecodeLength(handle);
         }
 
         public static unsafe int DecodeMp3(uint handle, byte[] buffer)
         {
             fixed (byte* p = buffer)
             {
-                int length = EXAudioDecodeMp3(handle, p, (uint)buffer.Length);
-                return length;
+                return EXAudioDecodeMp3(handle, p, (uint)buffer.Length);
             }
         }
 
@@ -135,8 +127,7 @@ namespace EXAudioManagerWrapper
         {
             fixed (byte* p = buffer)
             {
-                int length = EXAudioDecode1KHzMp3(handle, p, (uint)buffer.Length);
-                return length;
+                return EXAudioDecode1KHzMp3(handle, p, (uint)buffer.Length);
             }
         }
 
@@ -167,14 +158,12 @@ namespace EXAudioManagerWrapper
 
         public static unsafe int WaveOutGetDuration(uint handle)
         {
-            int duration = EXAudioWaveOutGetDuration(handle);
-            return duration;
+            return EXAudioWaveOutGetDuration(handle);
         }
 
         public static unsafe int WaveOutGetPosition(uint handle)
         {
-            int position = EXAudioWaveOutGetPosition(handle);
-            return position;
+            return EXAudioWaveOutGetPosition(handle);
         }
 
         public static unsafe void WaveOutSetPosition(uint handle, int ms)
@@ -184,8 +173,7 @@ namespace EXAudioManagerWrapper
 
         public static unsafe int WaveOutGetVolume(uint handle)
         {
-            int volume = EXAudioWaveOutGetVolume(handle);
-            return volume;
+            return EXAudioWaveOutGetVolume(handle);
         }
 
         public static unsafe void WaveOutSetVolume(uint handle, int volume)
