@@ -8,13 +8,10 @@ namespace MXViewManagerWrapper
         {
             byte[] ret = null;
             int length;
-            int counter;
 
             length = 0;
-            counter = 0;
-            while( ptr[counter] != '\0' ) {
+            while( ptr[length] != '\0' ) {
                 length++;
-                counter++;
             }
 
             ret = new byte[length];
@@ -284,13 +281,10 @@ namespace MXViewManagerWrapper
                 sbyte* name = NativeMethods.MXViewCabinetGetFaceKeyName( (void*)handle, id );
 
                 int length;
-                int counter;
 
                 length = 0;
-                counter = 0;
-                while( name[counter] != '\0' ) {
+                while( name[length] != '\0' ) {
                     length++;
-                    counter++;
                 }
 
                 ret = new byte[length];
@@ -320,13 +314,10 @@ namespace MXViewManagerWrapper
                 sbyte* label = NativeMethods.MXViewCabinetGetLabelString( (void*)handle, id, is_merge ? 1 : 0 );
 
                 int length;
-                int counter;
 
                 length = 0;
-                counter = 0;
-                while( label[counter] != '\0' ) {
+                while( label[length] != '\0' ) {
                     length++;
-                    counter++;
                 }
 
                 ret = new byte[length];
